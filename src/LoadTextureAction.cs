@@ -1,0 +1,39 @@
+using ScreenFaderComponents.Actions;
+using UnityEngine;
+
+/// <summary>
+/// Downloads an image and sets it as the renderer's main texture.
+/// </summary>
+public class LoadTextureAction : IParametrizedAction
+{
+    public bool Completed { get; set; }
+
+    /// <summary>
+    /// Expects args[0] as the address and args[1] as the renderer.
+    /// </summary>
+    public void Execute(params object[] args)
+    {
+        var textureUrl = args[0] as string;
+        var renderer = args[1] as Renderer;
+
+        if (textureUrl == null || renderer == null)
+        {
+            Debug.LogError("LoadTextureAction cannot retrieve textureUrl or renderer");
+
+            Completed = true;
+
+            return;
+        }
+
+        var www = new WWW(textureUrl);
+
+        // Busy-waits on the main thread, so the frame is blocked until the download ends.
+        while(!www.isDone)
+        {
+        }
+
+        renderer.material.SetTexture("_MainTex", www.texture);        
+
+        Completed = true;
+    }
+}

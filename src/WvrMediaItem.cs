@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WvrMediaItem : MonoBehaviour
+{
+    public static WvrMediaItem ActiveMediaItem;
+}

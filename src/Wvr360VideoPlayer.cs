@@ -254,6 +254,8 @@ public class Wvr360VideoPlayer : MonoBehaviour
 
     public void Pause()
     {
+        videoPlayer.Pause();
+        audioPlayer.Pause();
     }
 
     /// <summary>

@@ -45,7 +45,7 @@ public class WvrSceneLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// Fades back out and shows an error for an empty code or missing data.
+    /// Fades back out and shows an error for an empty code, missing data or invalid data.
     /// </summary>
     IEnumerator LoadSceneFromDatabase(string sceneId)
     {
@@ -87,10 +87,12 @@ public class WvrSceneLoader : MonoBehaviour
 
         WvrScene scene = DataSnapshotToScene(loadedData);
 
-        // On invalid data no fade out follows, so the screen stays faded in.
         if (scene == null)
         {
+            WvrKeyboard.ShowErrorMessage();
             Debug.LogError("Cannot load scene: Invalid data! Scene data key: " + loadedData.Key);
+
+            Fader.Instance.FadeOut(MoveGvrViewerAction.Speed);
         }
         else
         {

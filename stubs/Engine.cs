@@ -59,7 +59,11 @@ namespace UnityEngine
         {
             var method = component.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
 
-            Logged(() => method?.Invoke(component, null) == null);
+            Logged(() =>
+            {
+                method?.Invoke(component, null);
+                return true;
+            });
         }
 
         /// <summary>

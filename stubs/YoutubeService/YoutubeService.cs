@@ -68,11 +68,13 @@ public static class YoutubeService
         if (name == null || !File.Exists(Path.Combine(folder, name)))
         {
             response.StatusCode = 404;
-            body = new byte[0];
+        }
+        else
+        {
+            body = body ?? File.ReadAllBytes(Path.Combine(folder, name));
+            response.OutputStream.Write(body, 0, body.Length);
         }
 
-        body = body ?? File.ReadAllBytes(Path.Combine(folder, name));
-        response.OutputStream.Write(body, 0, body.Length);
         response.Close();
     }
 

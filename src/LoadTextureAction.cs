@@ -1,3 +1,4 @@
+using System.Collections;
 using ScreenFaderComponents.Actions;
 using UnityEngine;
 
@@ -27,12 +28,21 @@ public class LoadTextureAction : IParametrizedAction
 
         var www = new WWW(textureUrl);
 
-        // Busy-waits on the main thread, so the frame is blocked until the download ends.
+        Fader.Instance.StartCoroutine(SetTextureWhenLoaded(www, renderer));
+    }
+
+    /// <summary>
+    /// Waits frame by frame, so the frames go on during the download.
+    /// </summary>
+    IEnumerator SetTextureWhenLoaded(WWW www, Renderer renderer)
+    {
         while(!www.isDone)
         {
+            yield return null;
         }
 
         renderer.material.SetTexture("_MainTex", www.texture);        
+        www.Dispose();
 
         Completed = true;
     }

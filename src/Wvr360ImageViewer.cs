@@ -41,7 +41,7 @@ public class Wvr360ImageViewer : MonoBehaviour
         previewSphere.transform.eulerAngles = new Vector3(0, mainCamera.transform.rotation.eulerAngles.y - 90, 0);
         var previewSphereRenderer = previewSphere.GetComponent<Renderer>();
 
-        // The texture loads while faded in, so the blocking download stays hidden.
+        // The texture loads while faded in, so the download stays hidden.
         Fader.Instance
             .FadeIn(MoveGvrViewerAction.Speed)
             .Pause(0.2f)

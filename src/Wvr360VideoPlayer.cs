@@ -149,17 +149,18 @@ public class Wvr360VideoPlayer : MonoBehaviour
 
     public void HandleAudioPlayerErrorReceived(VideoPlayer source, string message)
     {
+        Debug.LogError("Audio playback error occured: " + message);
         source.clip = null;
         source.url = null;
     }
 
     /// <summary>
-    /// The audio track ending clears the video player's source as well.
+    /// The audio track ending clears only the audio player's source; the video plays on to its end.
     /// </summary>
     public void HandleAudioPlayerLoopPointReached(VideoPlayer source)
     {
-        this.videoPlayer.clip = null;
-        this.videoPlayer.url = null;
+        source.clip = null;
+        source.url = null;
     }
 
     /// <summary>

@@ -72,10 +72,10 @@ public class WvrSceneLoader : MonoBehaviour
             yield return null;
         }
 
-        // A faulted task is not checked before Result is read.
-        DataSnapshot loadedData = sceneLoadingTask.Result;
+        // A failed or cancelled request is handled like missing data.
+        DataSnapshot loadedData = sceneLoadingTask.IsFaulted || sceneLoadingTask.IsCanceled ? null : sceneLoadingTask.Result;
 
-        if (!loadedData.Exists)
+        if (loadedData == null || !loadedData.Exists)
         {
             WvrKeyboard.ShowErrorMessage();
             Debug.LogError("Data doesn't exist");

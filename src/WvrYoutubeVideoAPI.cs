@@ -13,7 +13,7 @@ public static class WvrYoutubeVideoAPI
     {
         var www = new WWW(Environment.GetEnvironmentVariable("WVR_YOUTUBE_API") + "video?url=" + WWW.EscapeURL(youtubeUrl) + "&quality=" + quality);
 
-        // Busy-waits like LoadTextureAction.
+        // Busy-waits, since the item's constructor needs the address at once.
         while (!www.isDone)
         {
         }

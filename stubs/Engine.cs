@@ -241,7 +241,7 @@ namespace UnityEngine
     /// <summary>
     /// Fetches a file path, a file:// or an http:// address in the background.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly string url;
@@ -277,6 +277,13 @@ namespace UnityEngine
         public string text => error == null ? System.Text.Encoding.UTF8.GetString(download.Result) : "";
 
         public Texture2D texture => new Texture2D { name = url };
+
+        /// <summary>
+        /// The download holds nothing native here, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
 
         public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
     }

@@ -25,10 +25,20 @@ namespace Firebase.Database
             this.path = path;
         }
 
+        /// <summary>
+        /// A file that can't be read or parsed fails the task, as a failed request does.
+        /// </summary>
         public Task<DataSnapshot> GetValueAsync()
         {
-            var json = File.ReadAllText(Environment.GetEnvironmentVariable("FIREBASE_DATABASE_FILE"));
-            return Task.FromResult(new DataSnapshot(null, JsonDocument.Parse(json).RootElement).Child(path));
+            try
+            {
+                var json = File.ReadAllText(Environment.GetEnvironmentVariable("FIREBASE_DATABASE_FILE"));
+                return Task.FromResult(new DataSnapshot(null, JsonDocument.Parse(json).RootElement).Child(path));
+            }
+            catch (Exception e)
+            {
+                return Task.FromException<DataSnapshot>(e);
+            }
         }
     }
 

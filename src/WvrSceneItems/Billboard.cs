@@ -19,7 +19,8 @@ namespace WvrSceneItems
         }
 
         /// <summary>
-        /// Rejects missing or nested values, an empty image_url and a placeholder_id of zero.
+        /// Rejects missing or nested values, an image_url that is not text or is empty and a
+        /// placeholder_id of zero.
         /// </summary>
         public static bool IsValidItemData(Firebase.Database.DataSnapshot data)
         {
@@ -28,6 +29,7 @@ namespace WvrSceneItems
             // Make sure the image URL contains a valid string type
             if (!data.HasChild("image_url") ||
                         data.Child("image_url").HasChildren ||
+                        data.Child("image_url").Value.GetType() != typeof(string) ||
                         (data.Child("image_url").Value as string == string.Empty)) return false;
 
             // Make sure the snapshot includes placeholder identifier

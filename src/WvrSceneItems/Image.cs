@@ -45,6 +45,10 @@ namespace WvrSceneItems
         {
             if (data == null || !data.Exists) return false;
 
+            // Make sure the snapshot includes placeholder identifier
+            if (!data.HasChild("placeholder_id") ||
+                        data.Child("placeholder_id").HasChildren) return false;
+
             // Make sure the image URL contains a valid string type
             if (!data.HasChild("image_url") ||
                         data.Child("image_url").HasChildren ||

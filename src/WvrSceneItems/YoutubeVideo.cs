@@ -55,12 +55,15 @@ namespace WvrSceneItems
         }
 
         /// <summary>
-        /// Unlike the other items, placeholder_id is not checked here although the constructor
-        /// reads it.
+        /// Checks placeholder_id, which the constructor reads, and video_url.
         /// </summary>
         public static bool IsValidItemData(Firebase.Database.DataSnapshot data)
         {
             if (data == null || !data.Exists) return false;
+
+            // Make sure the snapshot includes placeholder identifier
+            if (!data.HasChild("placeholder_id") ||
+                        data.Child("placeholder_id").HasChildren) return false;
 
             // Make sure the video URL contains a valid string type
             if (!data.HasChild("video_url") ||

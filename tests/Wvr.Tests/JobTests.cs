@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Firebase.Database;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -41,12 +42,18 @@ public class JobTests
             File.WriteAllText(Path.Combine(Videos, name + ".mp4"), "");
         }
 
+        var address = LoopbackAddress();
+        YoutubeService.Start(new Uri(address).Port, Videos);
+        Environment.SetEnvironmentVariable("WVR_YOUTUBE_API", address);
+    }
+
+    static string LoopbackAddress()
+    {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         var port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        YoutubeService.Start(port, Videos);
-        Environment.SetEnvironmentVariable("WVR_YOUTUBE_API", "http://127.0.0.1:" + port + "/");
+        return "http://127.0.0.1:" + port + "/";
     }
 
     public JobTests()
@@ -160,6 +167,19 @@ public class JobTests
         GameObject.Find("ImageViewer").GetComponent<Wvr360ImageViewer>().Start360ImagePreview(texture);
         Example.Settle();
         Assert.Equal((texture, PreviewSphere), (renderer.material.mainTexture, Player));
+
+        // The frames go on while the image downloads; the preview opens once it has arrived.
+        Example.Run("endimage");
+        using var server = new HttpListener();
+        server.Prefixes.Add(LoopbackAddress());
+        server.Start();
+        GameObject.Find("ImageViewer").GetComponent<Wvr360ImageViewer>().Start360ImagePreviewFromUrl(server.Prefixes.First() + "slow.jpg");
+        Assert.True(Task.Run(() => { for (var i = 0; i < 100; i++) Engine.Frame(); }).Wait(10000));
+        Assert.Equal((null, Origin, 1f), (renderer.material.mainTexture, Player, Fader.Instance.Opacity));
+
+        server.GetContext().Response.Close();
+        Example.Settle();
+        Assert.Equal((server.Prefixes.First() + "slow.jpg", PreviewSphere), (renderer.material.mainTexture.name, Player));
     }
 
     [Fact]
@@ -185,6 +205,10 @@ public class JobTests
 
         Example.Run("play " + Path.Combine(Videos, "b-720.mp4") + " " + audio);
         Assert.Equal((true, true, PlaybackSphere), (Players[0].isPlaying, Players[1].isPlaying, Player));
+
+        // The audio track ending first leaves the video to play to its end.
+        GameObject.Find("VideoPlayer").GetComponent<Wvr360VideoPlayer>().HandleAudioPlayerLoopPointReached(Players[1]);
+        Assert.NotNull(Players[0].url);
 
         Example.Run("pause");
         Assert.Equal((true, true), (Players[0].isPaused, Players[1].isPaused));
@@ -231,8 +255,14 @@ public class JobTests
     [InlineData("999999")]
     [InlineData("111222")]
     [InlineData("222333")]
-    public void UnknownCodeOrInvalidDataShowsTheKeyboardErrorOnAClearScreen(string code)
+    [InlineData("123456", "missing.json")]
+    public void UnknownCodeInvalidDataOrAFailedRequestShowsTheKeyboardErrorOnAClearScreen(string code, string database = null)
     {
+        if (database != null)
+        {
+            Environment.SetEnvironmentVariable("FIREBASE_DATABASE_FILE", Path.Combine(Videos, database));
+        }
+
         Example.Run("type " + code);
         Example.Run("enter");
 
@@ -247,8 +277,10 @@ public class JobTests
     [InlineData("{'type': 'question', 'placeholder_id': 1, 'question': 'Q?', 'correct_answer': '0', 'possible_answers': ['x', 'y', 'z']}")]
     [InlineData("{'type': 'question', 'placeholder_id': 1, 'question': 'Q?', 'correct_answer': 0, 'possible_answers': ['x', 'y']}")]
     [InlineData("{'type': 'question', 'placeholder_id': 0, 'question': 'Q?', 'correct_answer': 0, 'possible_answers': ['x', 'y', 'z']}")]
+    [InlineData("{'type': 'image', 'image_url': 'i.jpg'}")]
     [InlineData("{'type': 'image', 'placeholder_id': 1, 'image_url': 7}")]
     [InlineData("{'type': 'image', 'placeholder_id': 1, 'image_url': 'i.jpg', 'projection': 'flat'}")]
+    [InlineData("{'type': 'youtube_video', 'video_url': 'https://youtu.be/c'}")]
     [InlineData("{'type': 'youtube_video', 'placeholder_id': 1, 'video_url': ''}")]
     [InlineData("{'type': 'youtube_video', 'placeholder_id': 1, 'video_url': 'https://youtu.be/c', 'projection': 'flat'}")]
     public void InvalidItemDataIsRejected(string item)

@@ -127,7 +127,7 @@ public class Wvr360VideoPlayer : MonoBehaviour
             .FadeIn(MoveGvrViewerAction.Speed)
             .Pause(0.2f)
             .StartAction(new MoveGvrViewerAction(), playerInitialPosition)
-        .    FadeOut(1.0f);
+            .FadeOut(1.0f);
 
         ResumeBackgroundMusic();
 
